@@ -76,6 +76,8 @@ namespace Nacktmull.Core.Components
             // Slot 1 has to be set again each frame, because Invalidate clears it and other draws
             // may bind their own textures.
             GraphicsDevice.Textures[1] = dynamicTexture;
+            // Applying the effect's pass binds slot 1 from its Mask parameter, so the mask goes there too.
+            alphaMaskEffect.Parameters["Mask"].SetValue(dynamicTexture);
 
             batch.Begin(SpriteSortMode.BackToFront, BlendState.AlphaBlend, null, null, null, alphaMaskEffect, viewMatrix);
             batch.Draw(foregroundTexture, position, null, Color.White, 0.0f, Vector2.Zero, SpriteEffects.None, 1.0f);
