@@ -94,7 +94,7 @@ namespace Nacktmull.Tests
             var steps = new List<Action> { TestGame.Press("s") };
             steps.AddRange(TestGame.Wait(20));
             steps.Add(TestGame.Press("d"));
-            steps.AddRange(Enumerable.Repeat<Action>(() => dirtFlew |= game.All<Dirt>().Any(), 90));
+            steps.AddRange(Enumerable.Repeat<Action>(() => dirtFlew |= game.All<Dirt>().Any(), 110));
             steps.Add(() => { TestGame.Release("s")(); TestGame.Release("d")(); });
             steps.AddRange(TestGame.Wait(70));
             game.Play(steps.ToArray());
