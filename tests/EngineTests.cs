@@ -93,22 +93,21 @@ namespace Nacktmull.Tests
         }
 
         [Fact]
-        public void DisposingAnObjectDisposesItsComponentsAndChildrenOnceAndDropsItAtTheFramesEnd()
+        public void DisposingAnObjectDisposesItsComponentsOnceAndDropsItAtTheFramesEnd()
         {
             var game = EmptyScene();
-            var parent = AddProbe("Parent", "p").GameObject;
-            AddProbe("Child", "c").Transform.Parent = parent.Transform;
+            var gone = AddProbe("Gone", "g").GameObject;
             game.Step();
             Probe.Log.Clear();
 
-            parent.Dispose();
-            parent.Dispose();
-            Assert.Equal(new[] { "p.Dispose", "c.Dispose" }, Probe.Log);
+            gone.Dispose();
+            gone.Dispose();
+            Assert.Equal(new[] { "g.Dispose" }, Probe.Log);
+            Assert.Same(gone, game.FindGameObject("Gone"));
 
             game.Step();
-            Assert.Null(game.FindGameObject("Parent"));
-            Assert.Null(game.FindGameObject("Child"));
-            Assert.DoesNotContain("p.Update", Probe.Log);
+            Assert.Null(game.FindGameObject("Gone"));
+            Assert.DoesNotContain("g.Update", Probe.Log);
         }
 
         [Fact]

@@ -63,8 +63,8 @@ namespace Nacktmull.Core
         }
 
         /// <summary>
-        /// Disposes the object, its components and its children; the game drops it from the scene
-        /// at the end of the frame. A second call does nothing.
+        /// Disposes the object and its components; the game drops it from the scene at the end of
+        /// the frame. A second call does nothing.
         /// </summary>
         public void Dispose()
         {
@@ -76,10 +76,6 @@ namespace Nacktmull.Core
             foreach (var component in components.Where(c => c.IsCreated))
             {
                 component.Dispose();
-            }
-            foreach (var child in Transform.Children)
-            {
-                child.GameObject.Dispose();
             }
         }
     }
