@@ -43,6 +43,19 @@ namespace Nacktmull.Tests
             return null;
         }
 
+        /// <summary>
+        /// Moves player two and every other item far off, so that player one meets only the
+        /// given items, whatever their random spots.
+        /// </summary>
+        private static void KeepOnly(TestGame game, params Item[] items)
+        {
+            Player(game, 2).Transform.Position = new Vector2(-3000, 0);
+            foreach (var other in game.All<Item>().Except(items))
+            {
+                other.Transform.Position = new Vector2(-5000, -5000);
+            }
+        }
+
         private static int Crosses(TestGame game, string texture)
         {
             return game.FindGameObjectsStaringWith("Cross").Count(g => g.IsEnabled && ((SpriteRenderer)g.Renderer).TextureName == texture);
@@ -59,8 +72,9 @@ namespace Nacktmull.Tests
             Assert.All(grounds, g => Assert.True(g.GetComponent<DynamicTextureCollider>().IsStatic));
             Assert.Equal(10, game.All<Treasure>().Count());
             Assert.Equal(10, game.All<Rum>().Count());
-            Assert.Equal(10, Crosses(game, "X"));
-            Assert.Equal(10, Crosses(game, "XBlack"));
+            var crosses = game.FindGameObjectsStaringWith("Cross").Select(g => ((SpriteRenderer)g.Renderer).TextureName).ToArray();
+            Assert.Equal(10, crosses.Count(t => t == "X"));
+            Assert.Equal(10, crosses.Count(t => t == "XBlack"));
             Assert.Equal(DefaultLayers.MiniMap, game.Find<Camera>("MiniMap").RenderLayerFlags);
 
             for (int number = 1; number <= 2; number++)
@@ -90,6 +104,7 @@ namespace Nacktmull.Tests
         {
             var game = StartRound();
             var player = Player(game, 1);
+            KeepOnly(game);
             bool dirtFlew = false;
             var steps = new List<Action> { TestGame.Press("s") };
             steps.AddRange(TestGame.Wait(20));
@@ -101,7 +116,7 @@ namespace Nacktmull.Tests
 
             Vector2 position = player.Transform.Position;
             Assert.True(position.X > 250 && position.Y > 250, position.ToString());
-            Assert.Equal(Vector2.Zero, Player(game, 2).Transform.Position);
+            Assert.Equal(new Vector2(-3000, 0), Player(game, 2).Transform.Position);
             Assert.Equal(position, player.Transform.Children.Single().Position);
             Assert.True(dirtFlew);
             Assert.Equal(MathHelper.PiOver4, player.Transform.LocalRotation, 3);
@@ -160,6 +175,7 @@ namespace Nacktmull.Tests
             var player = Player(game, 1);
             var coin = game.All<Treasure>().First();
             Vector2 spot = coin.Transform.Position;
+            KeepOnly(game, coin);
 
             player.Transform.Position = spot;
             game.Step();
@@ -183,12 +199,14 @@ namespace Nacktmull.Tests
             var game = StartRound();
             var player = Player(game, 1);
             var bottles = game.All<Rum>().Take(2).ToArray();
+            KeepOnly(game, bottles[0]);
 
             player.Transform.Position = bottles[0].Transform.Position;
             game.Step();
             Assert.Equal(6, player.Rum);
 
             player.Rum = 9;
+            bottles[1].Transform.Position = new Vector2(1500, 1500);
             player.Transform.Position = bottles[1].Transform.Position;
             game.Step();
             Assert.Equal(10, player.Rum);
