@@ -22,6 +22,9 @@ namespace Nacktmull.Tests
             sprite.TextureName = "Muenze";
             sprite.BaseRotation = 0.5f;
             sprite.RenderLayerFlags = 2;
+            var label = crate.AddComponent<UIElementRenderer>();
+            label.TextureName = "Muenze";
+            label.RenderWithTextureSize = true;
             var lid = new GameObject("Lid");
             lid.AddComponent<Camera>().LeftPercentage = 0.25f;
             lid.Transform.Parent = crate.Transform;
@@ -36,6 +39,7 @@ namespace Nacktmull.Tests
             var copiedSprite = copy.GetComponent<SpriteRenderer>();
             Assert.NotSame(sprite, copiedSprite);
             Assert.Equal(("Muenze", 0.5f, 2u), (copiedSprite.TextureName, copiedSprite.BaseRotation, copiedSprite.RenderLayerFlags));
+            Assert.True(copy.GetComponent<UIElementRenderer>().RenderWithTextureSize);
             var copiedLid = copy.Transform.Children.Single();
             Assert.Equal("Lid", copiedLid.GameObject.Name);
             Assert.Same(copy.Transform, copiedLid.Parent);

@@ -16,6 +16,12 @@ namespace Nacktmull.Core
         /// </summary>
         private static Type[] componentTypes;
 
+        /// <summary>
+        /// The reader for prefab files, made once: a serializer built with extra types is not
+        /// cached by .NET, and each one generates an assembly that is never unloaded.
+        /// </summary>
+        private static XmlSerializer fileSerializer;
+
         static Dictionary<string, Prefab> storedPrefabs = new Dictionary<string, Prefab>();
 
         static Prefab()
@@ -80,7 +86,7 @@ namespace Nacktmull.Core
 
         public static Prefab LoadFromFile(string name)
         {
-            XmlSerializer serializer = new XmlSerializer(typeof(Prefab), componentTypes);
+            XmlSerializer serializer = fileSerializer ?? (fileSerializer = new XmlSerializer(typeof(Prefab), componentTypes));
 
             using (var reader = new System.IO.StreamReader("Content/Prefabs/" + name + ".xml"))
             {

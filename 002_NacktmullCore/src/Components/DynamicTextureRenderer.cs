@@ -90,10 +90,10 @@ namespace Nacktmull.Core.Components
         public Vector2 ToDynamicTextureSpace(Vector2 coordinates)
         {
             // Maps a world point inside the Width by Height area to a pixel index: with Width 128
-            // and DynamicTextureWidth 512, 10 world units from the left give pixel 41. The 0.5
-            // rounds to the nearest unit before scaling.
-            float x = (coordinates.X + 0.5f - GameObject.Transform.Position.X) / this.Width * this.DynamicTextureWidth;
-            float y = (coordinates.Y + 0.5f - GameObject.Transform.Position.Y) / this.Height * this.DynamicTextureHeight;
+            // and DynamicTextureWidth 512, 10 world units from the left give pixel 40. The 0.5
+            // rounds to the nearest pixel after scaling.
+            float x = (coordinates.X - GameObject.Transform.Position.X) / this.Width * this.DynamicTextureWidth + 0.5f;
+            float y = (coordinates.Y - GameObject.Transform.Position.Y) / this.Height * this.DynamicTextureHeight + 0.5f;
 
             return new Vector2((int)x, (int)y);
         }

@@ -102,6 +102,7 @@ namespace Nacktmull.Core.Components
                 Right = Right,
                 Top = Top,
                 Bottom = Bottom,
+                RenderWithTextureSize = RenderWithTextureSize,
                 ZIndex = ZIndex,
                 RenderLayerFlags = RenderLayerFlags,
             };
@@ -109,6 +110,7 @@ namespace Nacktmull.Core.Components
 
         public override void Dispose()
         {
+            texture.Dispose();
             base.Dispose();
         }
     }
