@@ -52,8 +52,8 @@ namespace Nacktmull.Components
                 rand = (random.NextDouble() * this.Spread - this.Spread / 2.0f);//Kotze geht evtl. in eine andere Richtung 
                 this.Transform.LocalRotation = Owner.Transform.LocalRotation + (float)rand;
                 // Negated direction throws the particle backwards relative to the owner's facing;
-                // speed ranges from MinSpeed up to MinSpeed + MaxSpeed.
-                rigidbody.Velocity = -this.Transform.Direction * ((float)random.NextDouble() * this.MaxSpeed + this.MinSpeed);
+                // speed ranges from MinSpeed up to MaxSpeed.
+                rigidbody.Velocity = -this.Transform.Direction * ((float)random.NextDouble() * (this.MaxSpeed - this.MinSpeed) + this.MinSpeed);
             }
 
             base.Initialize();
@@ -81,9 +81,16 @@ namespace Nacktmull.Components
 
         public override object Clone()
         {
-            // The clone carries no settings; Owner, TextureName and speeds must be set before
-            // Initialize.
-            return new Dirt();
+            return new Dirt
+            {
+                Owner = Owner,
+                TextureName = TextureName,
+                MinSpeed = MinSpeed,
+                SpawnRadius = SpawnRadius,
+                Spread = Spread,
+                MaxSpeed = MaxSpeed,
+                SpawnOffset = SpawnOffset,
+            };
         }
     }
 }

@@ -76,17 +76,16 @@ namespace Nacktmull.Components
 			{
 				for (int y = -size; y <= size; y++)
 				{
-					// Leaves the whole method at the first texel that falls off the texture, not
-					// just skipping that texel, so squares near the edge may be drawn partly or
-					// not at all.
+					// Texels that fall off the texture are skipped, so squares near the edge are
+					// drawn in part.
 					if (pos.X + x < 0 || pos.Y + y < 0 || pos.X + x >= uiElementRenderer.Texture.Width || pos.Y + y >= uiElementRenderer.Texture.Height)
-						return;
+						continue;
 
 					int index = ((int) (pos.Y + y)) * uiElementRenderer.Texture.Width + ((int) pos.X + x);
-					// Transparent texels also end the painting, which keeps colour off the
-					// parchment's clear border.
+					// Transparent texels are skipped too, which keeps colour off the parchment's
+					// clear border.
 					if (uiElementRenderer.DynamicContent[index].A == 0)
-						return;
+						continue;
 
 					uiElementRenderer.DynamicContent[index] = color;
 					uiElementRenderer.Invalidate();

@@ -321,7 +321,7 @@ namespace Nacktmull.Components
                     Poop poop = new GameObject("Poop").AddComponent<Poop>();
                     // Spawns behind the player (opposite to Direction) and offset sideways by 5
                     // units.
-                    poop.SpawnOffset = -Transform.Direction * DigRadius - new Vector2(Transform.Direction.Y, Transform.Direction.X) * 5f;
+                    poop.SpawnOffset = -Transform.Direction * DigRadius - new Vector2(Transform.Direction.Y, -Transform.Direction.X) * 5f;
                     poop.Owner = this;
                     lastPoopTime -= 0.125f;
 
@@ -334,7 +334,7 @@ namespace Nacktmull.Components
                         dirt.SpawnRadius = 0f;
                         dirt.MinSpeed = 200f;
                         dirt.MaxSpeed = 400f;
-                        dirt.SpawnOffset = -Transform.Direction * DigRadius - new Vector2(Transform.Direction.Y, Transform.Direction.X) * 5f;
+                        dirt.SpawnOffset = -Transform.Direction * DigRadius - new Vector2(Transform.Direction.Y, -Transform.Direction.X) * 5f;
                         dirt.TextureName = poopTextures[Dirt.random.Next(poopTextures.Length)];
                     }
                 }

@@ -57,9 +57,8 @@ namespace Nacktmull.Components
 				// ±0.5 radians.
 				angle = random.NextDouble() * this.Spread - Spread / 2f;
 				Transform.LocalRotation = Owner.Transform.LocalRotation + (float)angle;
-				// Speed is MinSpeed plus up to MaxSpeed, so with the defaults it is 700..1700, not
-				// 700..1000.
-				body.Velocity = -Transform.Direction * ((float)random.NextDouble() * MaxSpeed + MinSpeed);
+				// Speed lies between MinSpeed and MaxSpeed.
+				body.Velocity = -Transform.Direction * ((float)random.NextDouble() * (MaxSpeed - MinSpeed) + MinSpeed);
 			}
 			
 			var collider = GameObject.AddComponent<CircleCollider>();
@@ -107,7 +106,15 @@ namespace Nacktmull.Components
 
 		public override object Clone()
 		{
-			return new Poop();
+			return new Poop
+			{
+				Owner = Owner,
+				Spread = Spread,
+				MinSpeed = MinSpeed,
+				MaxSpeed = MaxSpeed,
+				SpawnRadius = SpawnRadius,
+				SpawnOffset = SpawnOffset,
+			};
 		}
 	}
 }
