@@ -14,11 +14,20 @@ namespace Nacktmull.Tests
     /// </summary>
     public class RoundTests
     {
+        /// <summary>
+        /// Items spawn at random; a start where one lay on the players' start spot and was taken
+        /// at once is made again.
+        /// </summary>
         private static TestGame StartRound()
         {
-            var game = new TestGame();
-            game.SetScene(0);
-            game.Step();
+            TestGame game;
+            do
+            {
+                game = new TestGame();
+                game.SetScene(0);
+                game.Step();
+            }
+            while (game.All<Item>().Any(item => !item.Renderer.IsEnabled));
             return game;
         }
 
