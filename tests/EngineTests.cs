@@ -120,7 +120,7 @@ namespace Nacktmull.Tests
 
             Assert.Same(second, game.FindGameObject("Foreground2"));
             Assert.Null(game.FindGameObject("Foreground"));
-            Assert.Equal(new[] { first, second }, game.FindGameObjectsStaringWith("Foreground"));
+            Assert.Equal(new[] { first, second }, game.FindGameObjectsStartingWith("Foreground"));
         }
 
         [Fact]

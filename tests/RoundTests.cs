@@ -67,7 +67,7 @@ namespace Nacktmull.Tests
 
         private static int Crosses(TestGame game, string texture)
         {
-            return game.FindGameObjectsStaringWith("Cross").Count(g => g.IsEnabled && ((SpriteRenderer)g.Renderer).TextureName == texture);
+            return game.FindGameObjectsStartingWith("Cross").Count(g => g.IsEnabled && ((SpriteRenderer)g.Renderer).TextureName == texture);
         }
 
         [Fact]
@@ -75,13 +75,13 @@ namespace Nacktmull.Tests
         {
             var game = StartRound();
 
-            var grounds = game.FindGameObjectsStaringWith("Foreground").ToArray();
+            var grounds = game.FindGameObjectsStartingWith("Foreground").ToArray();
             Assert.Equal(4, grounds.Length);
             Assert.All(grounds, g => Assert.Equal(256, g.GetComponent<DynamicTextureRenderer>().DynamicTextureWidth));
             Assert.All(grounds, g => Assert.True(g.GetComponent<DynamicTextureCollider>().IsStatic));
             Assert.Equal(10, game.All<Treasure>().Count());
             Assert.Equal(10, game.All<Rum>().Count());
-            var crosses = game.FindGameObjectsStaringWith("Cross").Select(g => ((SpriteRenderer)g.Renderer).TextureName).ToArray();
+            var crosses = game.FindGameObjectsStartingWith("Cross").Select(g => ((SpriteRenderer)g.Renderer).TextureName).ToArray();
             Assert.Equal(10, crosses.Count(t => t == "X"));
             Assert.Equal(10, crosses.Count(t => t == "XBlack"));
             Assert.Equal(DefaultLayers.MiniMap, game.Find<Camera>("MiniMap").RenderLayerFlags);
@@ -165,11 +165,11 @@ namespace Nacktmull.Tests
 
             for (int frame = 0; frame < 60 && target.HealthPoints == 5; frame++)
             {
-                var poops = game.FindGameObjectsStaringWith("Poop").ToArray();
+                var poops = game.FindGameObjectsStartingWith("Poop").ToArray();
                 game.Step();
                 if (target.HealthPoints < 5)
                 {
-                    Assert.Single(poops.Except(game.FindGameObjectsStaringWith("Poop")));
+                    Assert.Single(poops.Except(game.FindGameObjectsStartingWith("Poop")));
                 }
             }
             Assert.Equal(4, target.HealthPoints);

@@ -124,7 +124,7 @@ namespace Nacktmull.Tests
 
         public IEnumerable<T> All<T>() where T : Component
         {
-            return FindGameObjectsStaringWith("").Select(g => g.GetComponent<T>()).Where(c => c != null);
+            return FindGameObjectsStartingWith("").Select(g => g.GetComponent<T>()).Where(c => c != null);
         }
     }
 }

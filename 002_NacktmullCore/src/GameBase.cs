@@ -77,7 +77,7 @@ namespace Nacktmull.Core
             return gameObjects.FirstOrDefault(g => g.Name == name);
         }
 
-        public IEnumerable<GameObject> FindGameObjectsStaringWith(string prefix)
+        public IEnumerable<GameObject> FindGameObjectsStartingWith(string prefix)
         {
             return gameObjects.Where(g => g.Name != null && g.Name.StartsWith(prefix)).ToArray();
         }

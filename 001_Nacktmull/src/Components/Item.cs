@@ -51,7 +51,7 @@ namespace Nacktmull.Components
 			collider.OnTrigger += OnTrigger;
 			collider.Bouncyness = 0f;
 
-			var levelForegroundObjects = Game.FindGameObjectsStaringWith("Foreground");
+			var levelForegroundObjects = Game.FindGameObjectsStartingWith("Foreground");
 			diggableGrounds = (from foreground in levelForegroundObjects
 							   select foreground.GetComponent<DynamicTextureRenderer>()).ToArray();
 			

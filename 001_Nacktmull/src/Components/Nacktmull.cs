@@ -221,7 +221,7 @@ namespace Nacktmull.Components
             xbox.OnActionStarted += OnActionStarted;
             xbox.OnActionEnded += OnActionEnded;
 
-            var diggableGroundObjects = Game.FindGameObjectsStaringWith("Foreground");
+            var diggableGroundObjects = Game.FindGameObjectsStartingWith("Foreground");
             // ToArray makes the component lookups happen once here, not on every dig.
             diggableGrounds = diggableGroundObjects.Select((foreground) => foreground.GetComponent<DynamicTextureRenderer>()).ToArray();
             diggableColliders = diggableGroundObjects.Select((foreground) => foreground.GetComponent<DynamicTextureCollider>()).ToArray();
