@@ -205,25 +205,25 @@ namespace Nacktmull
 			nacktmull2 = Prefab.Instantiate("Nacktmull2").GetComponent<Components.Nacktmull>();
 
 			GameObject treasure = new GameObject("Treasure");
-			UIElementRenderer ter = treasure.AddComponent<UIElementRenderer>();
-			ter.TextureName = "Schatzkiste";
-			ter.RenderWithTextureSize = true;
-			ter.RenderLayerFlags = 3;
+			UIElementRenderer treasureRenderer = treasure.AddComponent<UIElementRenderer>();
+			treasureRenderer.TextureName = "Schatzkiste";
+			treasureRenderer.RenderWithTextureSize = true;
+			treasureRenderer.RenderLayerFlags = 3;
 
 
              GameObject healthCounter = new GameObject("Health");
             healthCounter.Transform.LocalPosition = new Vector2(100, 10);
-            UIElementRenderer he = healthCounter.AddComponent<UIElementRenderer>();
-            he.TextureName = "Lebensenergie";
-			he.RenderWithTextureSize = true;
-			he.RenderLayerFlags = 3;
+            UIElementRenderer healthRenderer = healthCounter.AddComponent<UIElementRenderer>();
+            healthRenderer.TextureName = "Lebensenergie";
+			healthRenderer.RenderWithTextureSize = true;
+			healthRenderer.RenderLayerFlags = 3;
 
             GameObject rumCounter = new GameObject("Rum");
             rumCounter.Transform.LocalPosition = new Vector2(200, 0);
-            UIElementRenderer ar = rumCounter.AddComponent<UIElementRenderer>();
-            ar.TextureName = "Rum";
-			ar.RenderWithTextureSize = true;
-			ar.RenderLayerFlags = 3;
+            UIElementRenderer rumRenderer = rumCounter.AddComponent<UIElementRenderer>();
+            rumRenderer.TextureName = "Rum";
+			rumRenderer.RenderWithTextureSize = true;
+			rumRenderer.RenderLayerFlags = 3;
 
 
 
@@ -330,15 +330,15 @@ namespace Nacktmull
 		/// </summary>
 		private void CreateLoserImage(uint flag)
 		{
-			var looser = new GameObject("Loser");
-			var looserRenderer = looser.AddComponent<Core.Components.UIElementRenderer>();
-			looserRenderer.TextureName = "gameover01";
-			looserRenderer.RenderWithTextureSize = true;
-			looserRenderer.RenderLayerFlags = flag;
-			looserRenderer.ZIndex = int.MaxValue - 1;
+			var loser = new GameObject("Loser");
+			var loserRenderer = loser.AddComponent<Core.Components.UIElementRenderer>();
+			loserRenderer.TextureName = "gameover01";
+			loserRenderer.RenderWithTextureSize = true;
+			loserRenderer.RenderLayerFlags = flag;
+			loserRenderer.ZIndex = int.MaxValue - 1;
 			// Centres a 1024-wide image horizontally and aligns a 512-high image with the bottom
 			// edge.
-			looser.Transform.LocalPosition = new Vector2(GraphicsDevice.PresentationParameters.BackBufferWidth / 2 - 512,
+			loser.Transform.LocalPosition = new Vector2(GraphicsDevice.PresentationParameters.BackBufferWidth / 2 - 512,
 				GraphicsDevice.PresentationParameters.BackBufferHeight - 512);
 		}
 

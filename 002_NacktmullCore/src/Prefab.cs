@@ -130,8 +130,8 @@ namespace Nacktmull.Core
             // whose Clone throws, such as Controller, cannot be instantiated.
             foreach (var component in Components)
             {
-                var new_component = (Component)component.Clone();
-                go.AddComponent(new_component);
+                var newComponent = (Component)component.Clone();
+                go.AddComponent(newComponent);
             }
 
             foreach (var child in Children)

@@ -59,13 +59,13 @@ namespace Nacktmull.Components
 		{
 			batch.Begin(SpriteSortMode.BackToFront, BlendState.AlphaBlend);
 			// Half the back buffer size, used as the screen centre.
-			var Width = GraphicsDevice.PresentationParameters.BackBufferWidth / 2;
-			var Height = GraphicsDevice.PresentationParameters.BackBufferHeight / 2;
+			var centerX = GraphicsDevice.PresentationParameters.BackBufferWidth / 2;
+			var centerY = GraphicsDevice.PresentationParameters.BackBufferHeight / 2;
 			Vector2 size = spriteFont.MeasureString(text);
 
 			// Offsetting by half the measured text size centres the whole block at the screen
 			// centre.
-			batch.DrawString(spriteFont, text, new Vector2(Width - size.X / 2, Height - size.Y / 2), Color.Black);
+			batch.DrawString(spriteFont, text, new Vector2(centerX - size.X / 2, centerY - size.Y / 2), Color.Black);
 			batch.End();
 		}
 	}

@@ -68,8 +68,8 @@ namespace Nacktmull.Components
 
         public override void Update(GameTime gameTime)
         {
-            float gejagtigkeit = (float)gameTime.ElapsedGameTime.TotalSeconds;
-            this.LifeTime -= gejagtigkeit;
+            float deltaTime = (float)gameTime.ElapsedGameTime.TotalSeconds;
+            this.LifeTime -= deltaTime;
 
             if (this.LifeTime <= 0)
             {

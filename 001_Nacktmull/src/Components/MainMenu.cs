@@ -113,23 +113,23 @@ namespace Nacktmull.Components
         {
             batch.Begin(sortMode: SpriteSortMode.BackToFront, blendState: BlendState.AlphaBlend);
 
-            int viewportRight = GraphicsDevice.PresentationParameters.BackBufferWidth / 2;
-            int viewportHeight = GraphicsDevice.PresentationParameters.BackBufferHeight / 10;
-            // variable necessary, so that everything fits
-            int viewportHeight2 = 250;
+            int centerX = GraphicsDevice.PresentationParameters.BackBufferWidth / 2;
+            int lineSpacing = GraphicsDevice.PresentationParameters.BackBufferHeight / 10;
+            // How far down the entries start, so that everything fits.
+            int top = 250;
 
             // The measured size is halved to centre the text on its anchor point.
-            Vector2 FontOrigin = spriteFont.MeasureString("Start Game");
-            batch.DrawString(spriteFont, "Start Game", new Vector2((viewportRight - FontOrigin.X / 2), viewportHeight2 + viewportHeight * 1 - FontOrigin.Y / 2), selectedMenuItemIndex == 0 ? Color.White : Color.Black);
+            Vector2 startGameSize = spriteFont.MeasureString("Start Game");
+            batch.DrawString(spriteFont, "Start Game", new Vector2((centerX - startGameSize.X / 2), top + lineSpacing * 1 - startGameSize.Y / 2), selectedMenuItemIndex == 0 ? Color.White : Color.Black);
 
-            Vector2 FontOrigin2 = spriteFont.MeasureString("Story");
-            batch.DrawString(spriteFont, "Story", new Vector2((viewportRight - FontOrigin2.X / 2), viewportHeight2 + viewportHeight * 2 - FontOrigin2.Y / 2), selectedMenuItemIndex == 1 ? Color.White : Color.Black);
+            Vector2 storySize = spriteFont.MeasureString("Story");
+            batch.DrawString(spriteFont, "Story", new Vector2((centerX - storySize.X / 2), top + lineSpacing * 2 - storySize.Y / 2), selectedMenuItemIndex == 1 ? Color.White : Color.Black);
 
-            Vector2 FontOrigin3 = spriteFont.MeasureString("Credits");
-            batch.DrawString(spriteFont, "Credits", new Vector2((viewportRight - FontOrigin3.X / 2), viewportHeight2 + viewportHeight * 3 - FontOrigin3.Y / 2), selectedMenuItemIndex == 2 ? Color.White : Color.Black);
+            Vector2 creditsSize = spriteFont.MeasureString("Credits");
+            batch.DrawString(spriteFont, "Credits", new Vector2((centerX - creditsSize.X / 2), top + lineSpacing * 3 - creditsSize.Y / 2), selectedMenuItemIndex == 2 ? Color.White : Color.Black);
 
-            Vector2 FontOrigin4 = spriteFont.MeasureString("Exit");
-            batch.DrawString(spriteFont, "Exit", new Vector2((viewportRight - FontOrigin4.X / 2), viewportHeight2 + viewportHeight * 4 - FontOrigin4.Y / 2), selectedMenuItemIndex == 3 ? Color.White : Color.Black);
+            Vector2 exitSize = spriteFont.MeasureString("Exit");
+            batch.DrawString(spriteFont, "Exit", new Vector2((centerX - exitSize.X / 2), top + lineSpacing * 4 - exitSize.Y / 2), selectedMenuItemIndex == 3 ? Color.White : Color.Black);
             batch.End();
         }
     }

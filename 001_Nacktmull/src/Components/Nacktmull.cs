@@ -351,7 +351,7 @@ namespace Nacktmull.Components
             {
                 if (lastDirtThrowTime >= 0.2f && wasWalking)
                 {
-                    var soilTexturen = new string[] { "sand (1)", "sand (2)", "sand (3)", "sand (4)", "sand (5)", "sand (6)", "sand (7)" };
+                    var soilTextures = new string[] { "sand (1)", "sand (2)", "sand (3)", "sand (4)", "sand (5)", "sand (6)", "sand (7)" };
                     for (int i = 0; i < 10; i++)
                     {
                         Dirt dirt = new GameObject("Dirt").AddComponent<Dirt>();
@@ -361,7 +361,7 @@ namespace Nacktmull.Components
                         dirt.SpawnRadius = DigRadius;
                         dirt.MinSpeed = 100f;
                         dirt.MaxSpeed = 400f;
-                        dirt.TextureName = soilTexturen[Dirt.random.Next(soilTexturen.Length)];
+                        dirt.TextureName = soilTextures[Dirt.random.Next(soilTextures.Length)];
                         lastDirtThrowTime = 0f;
                     }
 
@@ -389,14 +389,14 @@ namespace Nacktmull.Components
         /// </summary>
         private bool DigHole(float radius, Vector2 offset)
         {
-            bool wasAnyDgDuGerneDig = false;
+            bool wasAnyGroundDug = false;
             
             foreach (DynamicTextureRenderer diggableGround in diggableGrounds)
             {
-                wasAnyDgDuGerneDig = DigHole(diggableGround, radius, offset) || wasAnyDgDuGerneDig;
+                wasAnyGroundDug = DigHole(diggableGround, radius, offset) || wasAnyGroundDug;
             }
 
-            return wasAnyDgDuGerneDig;
+            return wasAnyGroundDug;
         }
 
         /// <summary>

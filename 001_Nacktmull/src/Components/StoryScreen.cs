@@ -60,11 +60,11 @@ namespace Nacktmull.Components
 			batch.Begin(SpriteSortMode.BackToFront, BlendState.AlphaBlend);
 			// Half the back buffer gives the centre, and the text is offset by half its measured
 			// size.
-			int width = this.GraphicsDevice.PresentationParameters.BackBufferWidth / 2;
-			int height = this.GraphicsDevice.PresentationParameters.BackBufferHeight / 2;
+			int centerX = this.GraphicsDevice.PresentationParameters.BackBufferWidth / 2;
+			int centerY = this.GraphicsDevice.PresentationParameters.BackBufferHeight / 2;
 			Vector2 stringDimension = spriteFont.MeasureString(this.text);
 
-			batch.DrawString(this.spriteFont, this.text, new Vector2(width - stringDimension.X / 2, height - stringDimension.Y / 2), Color.Black);
+			batch.DrawString(this.spriteFont, this.text, new Vector2(centerX - stringDimension.X / 2, centerY - stringDimension.Y / 2), Color.Black);
 			batch.End();
 		}
 	}

@@ -24,11 +24,11 @@ namespace Nacktmull.Components
                 return;
             }
 
-			var s = GamePad.GetState (PlayerIndex);
-			if (s.Buttons.Start == ButtonState.Pressed) {
-				var k = GameObject.GetComponent<KeyboardController> ();
-				if (k != null) {
-					k.IsEnabled = false;
+			var state = GamePad.GetState (PlayerIndex);
+			if (state.Buttons.Start == ButtonState.Pressed) {
+				var keyboard = GameObject.GetComponent<KeyboardController> ();
+				if (keyboard != null) {
+					keyboard.IsEnabled = false;
 				}
 				isActive = true;
 			}

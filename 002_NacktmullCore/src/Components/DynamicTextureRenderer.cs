@@ -22,7 +22,7 @@ namespace Nacktmull.Core.Components
 
         private bool isInvalid;
 
-        internal bool hasChangedSincelastFrame;
+        internal bool hasChangedSinceLastFrame;
         /// <summary>
         /// Holds DynamicTextureWidth times DynamicTextureHeight pixels in rows; call Invalidate
         /// after editing it.
@@ -30,7 +30,7 @@ namespace Nacktmull.Core.Components
         public Color[] DynamicContent { get; set; }
         public void Invalidate()
         {
-            hasChangedSincelastFrame = true;
+            hasChangedSinceLastFrame = true;
             this.isInvalid = true;
             // The texture is unbound from slot 1 before SetData writes to it, because a texture
             // still bound to the device cannot be written.
@@ -59,7 +59,7 @@ namespace Nacktmull.Core.Components
         public override void PreUpdate(GameTime gameTime)
         {
             // Reset before each update, so the flag shows only changes made during this frame.
-            hasChangedSincelastFrame = false;
+            hasChangedSinceLastFrame = false;
             base.PreUpdate(gameTime);
         }
 
