@@ -36,7 +36,7 @@ namespace Nacktmull.Tests
             // Up wraps 0 -> 3, Down wraps 3 -> 0, then Down selects Story.
             game.Play(TestGame.Keys("Up", "Down", "Down", "Return"));
 
-            Assert.NotNull(game.Find<StoryScreen>("MainMenu"));
+            Assert.NotNull(game.Find<StoryScreen>("StoryScreen"));
         }
 
         [Theory]
@@ -49,8 +49,8 @@ namespace Nacktmull.Tests
             game.Step();
             game.DrawScreen();
 
-            Assert.IsType(screen, game.FindGameObject("MainMenu").Renderer);
-            Assert.Equal("Pergament", game.Find<UIElementRenderer>("Winner").TextureName);
+            Assert.IsType(screen, game.FindGameObject(screen.Name).Renderer);
+            Assert.Equal("Pergament", game.Find<UIElementRenderer>("Pergament").TextureName);
             Assert.Equal(new Color(0xf0, 0xe0, 0xb4), game.Pixel(5, 5));
             Assert.Contains(Enumerable.Range(0, 1280 * 40), i => game.Pixel(i % 1280, 340 + i / 1280) == Color.Black);
 

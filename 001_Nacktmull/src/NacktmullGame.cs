@@ -29,7 +29,7 @@ namespace Nacktmull
 
 		public void CreateBorderTiles()
 		{
-			var border = new GameObject ("fdddfe");
+			var border = new GameObject ("Border");
 			border.Transform.LocalPosition = new Vector2 (-300, -500);
 			var borderRenderer = border.AddComponent<DynamicTextureRenderer> ();
 			borderRenderer.TextureName = "border";
@@ -43,7 +43,7 @@ namespace Nacktmull
 			borderRenderer.RenderLayerFlags = 3;
 
 
-			border = new GameObject ("fdddfe");
+			border = new GameObject ("Border");
 			border.Transform.LocalPosition = new Vector2 (1900, -500);
 			borderRenderer = border.AddComponent<DynamicTextureRenderer> ();
 			borderRenderer.TextureName = "border";
@@ -144,20 +144,20 @@ namespace Nacktmull
 		{
 			var camera = new GameObject ("Camera");
 			camera.AddComponent<Nacktmull.Core.Components.Camera> ();
-			var parchment = new GameObject ("Winner");
+			var parchment = new GameObject ("Pergament");
 			var parRend = parchment.AddComponent<UIElementRenderer> ();
 			parRend.TextureName = "Pergament";
 			parRend.ZIndex = -1;
 
-			camera = new GameObject("MainMenu");
-			camera.AddComponent<StoryScreen> ();
+			var story = new GameObject("StoryScreen");
+			story.AddComponent<StoryScreen> ();
 		}
 
 		private void CreateGameScene()
 		{
 			CreateForeGround (1024, 2, 256);
 
-			GameObject upper = new GameObject ("UIRahmen");
+			GameObject upper = new GameObject ("UpperBackground");
 			var background = upper.AddComponent<UpperBackground> ();
 			background.RenderLayerFlags = 3;
 
@@ -166,21 +166,21 @@ namespace Nacktmull
 			renderer.TextureName = "Rahmen";
 			renderer.RenderLayerFlags = 3;
 
-			GameObject background1 = new GameObject("Backgrond");
+			GameObject background1 = new GameObject("Background");
 			BackgroundRenderer bg = background1.AddComponent<BackgroundRenderer>();
 			bg.TextureName = "finalsand";
 			bg.RenderLayerFlags = 3;
 			bg.ParallaxFactor = 1.3f;
 			bg.Offset = new Vector2 (10, 10);
 
-			background1 = new GameObject("Backgrond");
+			background1 = new GameObject("Background");
 			bg = background1.AddComponent<BackgroundRenderer>();
 			bg.TextureName = "darksand";
 			bg.RenderLayerFlags = 3;
 			bg.ParallaxFactor = 1.2f;
 			bg.Offset = new Vector2 (10, 10);
 
-			background1 = new GameObject("Backgrond");
+			background1 = new GameObject("Background");
 			bg = background1.AddComponent<BackgroundRenderer>();
 			bg.TextureName = "darksand";
 			bg.RenderLayerFlags = 3;
@@ -235,13 +235,13 @@ namespace Nacktmull
 		{
 			var camera = new GameObject ("Camera");
 			camera.AddComponent<Nacktmull.Core.Components.Camera> ();
-			var parchment = new GameObject ("Winner");
+			var parchment = new GameObject ("Pergament");
 			var parRend = parchment.AddComponent<UIElementRenderer> ();
 			parRend.TextureName = "Pergament";
 			parRend.ZIndex = -1;
 
-			camera = new GameObject("MainMenu");
-			camera.AddComponent<CreditsScreen> ();
+			var credits = new GameObject("CreditsScreen");
+			credits.AddComponent<CreditsScreen> ();
 		}
 
 		private void CreateMenuScene()
@@ -249,27 +249,27 @@ namespace Nacktmull
 			var camera = new GameObject ("Camera");
 			camera.AddComponent<Nacktmull.Core.Components.Camera> ();
 
-			var winner = new GameObject ("Winner");
-			var winnerRenderer = winner.AddComponent<UIElementRenderer> ();
-            winnerRenderer.Top = 0;
-			winnerRenderer.TextureName = "sand";
-			winnerRenderer.ZIndex = -1;
+			var image = new GameObject ("Background");
+			var imageRenderer = image.AddComponent<UIElementRenderer> ();
+            imageRenderer.Top = 0;
+			imageRenderer.TextureName = "sand";
+			imageRenderer.ZIndex = -1;
 
-			winner = new GameObject ("Winner");
-            winnerRenderer = winner.AddComponent<UIElementRenderer>();
-            winnerRenderer.Bottom = 0.4f;
-			winnerRenderer.TextureName = "piratepoop";
-			winnerRenderer.ZIndex = -1;
+			image = new GameObject ("Banner");
+            imageRenderer = image.AddComponent<UIElementRenderer>();
+            imageRenderer.Bottom = 0.4f;
+			imageRenderer.TextureName = "piratepoop";
+			imageRenderer.ZIndex = -1;
 
-			winner = new GameObject ("Winner");
-			winner.Transform.LocalPosition = new Vector2(650, 550);
-            winnerRenderer = winner.AddComponent<UIElementRenderer>();
-            winnerRenderer.TextureName = "nackmullhq";
-			winnerRenderer.ZIndex = -1;
-			winnerRenderer.RenderWithTextureSize = true;
+			image = new GameObject ("Picture");
+			image.Transform.LocalPosition = new Vector2(650, 550);
+            imageRenderer = image.AddComponent<UIElementRenderer>();
+            imageRenderer.TextureName = "nackmullhq";
+			imageRenderer.ZIndex = -1;
+			imageRenderer.RenderWithTextureSize = true;
 
-			camera = new GameObject("MainMenu");
-			camera.AddComponent<MainMenu> ();
+			var menu = new GameObject("MainMenu");
+			menu.AddComponent<MainMenu> ();
 		}
 
 		protected override void Update(GameTime gameTime)
