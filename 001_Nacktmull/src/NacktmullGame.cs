@@ -38,9 +38,9 @@ namespace Nacktmull
 			// int.MaxValue puts the border strips above every other renderer, including the
 			// end-of-round images at int.MaxValue - 1.
 			borderRenderer.ZIndex = int.MaxValue;
-			// 3 sets both bits, so the object is drawn for player 1 (flag 1) and player 2 (flag
-			// 2).
-			borderRenderer.RenderLayerFlags = 3;
+			// DefaultLayers.Game sets both bits, so the object is drawn for player 1 (flag 1) and
+			// player 2 (flag 2).
+			borderRenderer.RenderLayerFlags = DefaultLayers.Game;
 
 
 			border = new GameObject ("Border");
@@ -50,7 +50,7 @@ namespace Nacktmull
 			borderRenderer.Width = 512;
 			borderRenderer.Height = 3000;
 			borderRenderer.ZIndex = int.MaxValue;
-			borderRenderer.RenderLayerFlags = 3;
+			borderRenderer.RenderLayerFlags = DefaultLayers.Game;
 		}
 
 		/// <summary>
@@ -90,7 +90,7 @@ namespace Nacktmull
 					// over 1024 units is 4 units per texel.
 					fgr.DynamicTextureWidth = dynamicTextureResolution;
 					fgr.DynamicTextureHeight = dynamicTextureResolution;
-					fgr.RenderLayerFlags = 3;
+					fgr.RenderLayerFlags = DefaultLayers.Game;
 				}
 			}
 
@@ -159,31 +159,31 @@ namespace Nacktmull
 
 			GameObject upper = new GameObject ("UpperBackground");
 			var background = upper.AddComponent<UpperBackground> ();
-			background.RenderLayerFlags = 3;
+			background.RenderLayerFlags = DefaultLayers.Game;
 
 			var ui = new GameObject ("UIRahmen");
 			UIElementRenderer renderer = ui.AddComponent<UIElementRenderer> ();
 			renderer.TextureName = "Rahmen";
-			renderer.RenderLayerFlags = 3;
+			renderer.RenderLayerFlags = DefaultLayers.Game;
 
 			GameObject background1 = new GameObject("Background");
 			BackgroundRenderer bg = background1.AddComponent<BackgroundRenderer>();
 			bg.TextureName = "finalsand";
-			bg.RenderLayerFlags = 3;
+			bg.RenderLayerFlags = DefaultLayers.Game;
 			bg.ParallaxFactor = 1.3f;
 			bg.Offset = new Vector2 (10, 10);
 
 			background1 = new GameObject("Background");
 			bg = background1.AddComponent<BackgroundRenderer>();
 			bg.TextureName = "darksand";
-			bg.RenderLayerFlags = 3;
+			bg.RenderLayerFlags = DefaultLayers.Game;
 			bg.ParallaxFactor = 1.2f;
 			bg.Offset = new Vector2 (10, 10);
 
 			background1 = new GameObject("Background");
 			bg = background1.AddComponent<BackgroundRenderer>();
 			bg.TextureName = "darksand";
-			bg.RenderLayerFlags = 3;
+			bg.RenderLayerFlags = DefaultLayers.Game;
 			bg.ParallaxFactor = 1.1f;
 			bg.Offset = new Vector2 (10, 10);
 
@@ -208,7 +208,7 @@ namespace Nacktmull
 			UIElementRenderer treasureRenderer = treasure.AddComponent<UIElementRenderer>();
 			treasureRenderer.TextureName = "Schatzkiste";
 			treasureRenderer.RenderWithTextureSize = true;
-			treasureRenderer.RenderLayerFlags = 3;
+			treasureRenderer.RenderLayerFlags = DefaultLayers.Game;
 
 
              GameObject healthCounter = new GameObject("Health");
@@ -216,14 +216,14 @@ namespace Nacktmull
             UIElementRenderer healthRenderer = healthCounter.AddComponent<UIElementRenderer>();
             healthRenderer.TextureName = "Lebensenergie";
 			healthRenderer.RenderWithTextureSize = true;
-			healthRenderer.RenderLayerFlags = 3;
+			healthRenderer.RenderLayerFlags = DefaultLayers.Game;
 
             GameObject rumCounter = new GameObject("Rum");
             rumCounter.Transform.LocalPosition = new Vector2(200, 0);
             UIElementRenderer rumRenderer = rumCounter.AddComponent<UIElementRenderer>();
             rumRenderer.TextureName = "Rum";
 			rumRenderer.RenderWithTextureSize = true;
-			rumRenderer.RenderLayerFlags = 3;
+			rumRenderer.RenderLayerFlags = DefaultLayers.Game;
 
 
 

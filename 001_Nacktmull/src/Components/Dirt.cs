@@ -29,7 +29,7 @@ namespace Nacktmull.Components
             var renderer = GameObject.AddComponent<SpriteRenderer>();
             renderer.TextureName = this.TextureName;
             renderer.FrameCount = 1;
-            renderer.RenderLayerFlags = 3;
+            renderer.RenderLayerFlags = DefaultLayers.Game;
             GameObject.Transform.LocalScale *= 0.5f;
 
             var rigidbody = GameObject.AddComponent<Rigidbody>();

@@ -153,9 +153,9 @@ namespace Nacktmull.Components
             SpriteRenderer crossRenderer = crossOnMap.AddComponent<SpriteRenderer>();
 
             crossRenderer.TextureName = (PlayerIndex == PlayerIndex.One) ? "circle" : "circlered";
-            // Flag 4 keeps the marker on the minimap layer only. The player sprite below uses 3,
-            // flags 1 and 2, so it is seen by both players' layers.
-            crossRenderer.RenderLayerFlags = 4;
+            // The minimap layer (flag 4) keeps the marker on the minimap only. The player sprite
+            // below uses the game layers, flags 1 and 2, so it is seen by both players' layers.
+            crossRenderer.RenderLayerFlags = DefaultLayers.MiniMap;
 
             if (Renderer == null)
             {
@@ -164,7 +164,7 @@ namespace Nacktmull.Components
                 renderer.FrameCount = 4;
                 renderer.FramesPerSecond = 10;
                 renderer.BaseRotation = MathHelper.PiOver2;
-                renderer.RenderLayerFlags = 3;
+                renderer.RenderLayerFlags = DefaultLayers.Game;
             }
 
             if (Rigidbody == null)

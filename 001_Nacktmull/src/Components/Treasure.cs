@@ -24,7 +24,7 @@ namespace Nacktmull.Components
 			var renderer = GameObject.AddComponent<SpriteRenderer>();
 			renderer.TextureName = "Muenze";
 			renderer.FrameCount = 1;
-			renderer.RenderLayerFlags = 3;
+			renderer.RenderLayerFlags = DefaultLayers.Game;
 			base.Initialize();
 		}
 
