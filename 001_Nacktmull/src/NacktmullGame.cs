@@ -143,7 +143,7 @@ namespace Nacktmull
 		private void CreateStoryScene()
 		{
 			var camera = new GameObject ("Camera");
-			camera.AddComponent<Nacktmull.Core.Components.Camera> ();
+			camera.AddComponent<Camera> ();
 			var parchment = new GameObject ("Pergament");
 			var parRend = parchment.AddComponent<UIElementRenderer> ();
 			parRend.TextureName = "Pergament";
@@ -186,8 +186,6 @@ namespace Nacktmull
 			bg.RenderLayerFlags = DefaultLayers.Game;
 			bg.ParallaxFactor = 1.1f;
 			bg.Offset = new Vector2 (10, 10);
-
-			var rng = new Random();
 
 			for(int i = 0; i < 10; i++)
 			{
@@ -234,7 +232,7 @@ namespace Nacktmull
 		private void CreateCreditsScene()
 		{
 			var camera = new GameObject ("Camera");
-			camera.AddComponent<Nacktmull.Core.Components.Camera> ();
+			camera.AddComponent<Camera> ();
 			var parchment = new GameObject ("Pergament");
 			var parRend = parchment.AddComponent<UIElementRenderer> ();
 			parRend.TextureName = "Pergament";
@@ -247,7 +245,7 @@ namespace Nacktmull
 		private void CreateMenuScene()
 		{
 			var camera = new GameObject ("Camera");
-			camera.AddComponent<Nacktmull.Core.Components.Camera> ();
+			camera.AddComponent<Camera> ();
 
 			var image = new GameObject ("Background");
 			var imageRenderer = image.AddComponent<UIElementRenderer> ();
@@ -317,7 +315,7 @@ namespace Nacktmull
 				}
 			}
 
-			if (Keyboard.GetState().IsKeyDown(Keys.Escape) == true)
+			if (Keyboard.GetState().IsKeyDown(Keys.Escape))
 			{
 				SetScene(-1);
 			}
@@ -331,7 +329,7 @@ namespace Nacktmull
 		private void CreateLoserImage(uint flag)
 		{
 			var loser = new GameObject("Loser");
-			var loserRenderer = loser.AddComponent<Core.Components.UIElementRenderer>();
+			var loserRenderer = loser.AddComponent<UIElementRenderer>();
 			loserRenderer.TextureName = "gameover01";
 			loserRenderer.RenderWithTextureSize = true;
 			loserRenderer.RenderLayerFlags = flag;
@@ -345,7 +343,7 @@ namespace Nacktmull
 		private void CreateWinnerImage(uint flag)
 		{
 			var winner = new GameObject("Winner");
-			var winnerRenderer = winner.AddComponent<Core.Components.UIElementRenderer>();
+			var winnerRenderer = winner.AddComponent<UIElementRenderer>();
 			winnerRenderer.TextureName = "winner";
 			winnerRenderer.RenderWithTextureSize = true;
 			winnerRenderer.RenderLayerFlags = flag;

@@ -10,7 +10,7 @@ namespace Nacktmull.Components
     /// Short-lived particle thrown out from its owner; it removes its object after LifeTime
     /// seconds.
     /// </summary>
-    public class Dirt : global::Nacktmull.Core.Components.Component
+    public class Dirt : Component
     {
         public Nacktmull Owner;
         public string TextureName; // Texture used for the spit

@@ -195,7 +195,7 @@ namespace Nacktmull.Components
                     collider.CollidesWithMask = Collider.Layers.All & ~Collider.Layers.Player2Poop;
                 }
                 // Any contact with a Poop costs exactly 1 point. Other collisions are ignored.
-                collider.OnCollide += (Core.Components.CollisionInfo collisionInfo) =>
+                collider.OnCollide += (CollisionInfo collisionInfo) =>
                     {
                         Poop poop = collisionInfo.Collider.GameObject.GetComponent<Poop>();
                         if (poop == null)
@@ -293,17 +293,15 @@ namespace Nacktmull.Components
         {
             SpriteRenderer sRenderer = Renderer as SpriteRenderer;
 
-            Dirt dirt;
-
             // When facing left the sprite is also flipped vertically, so it does not appear upside
             // down after rotating.
             if (Transform.Direction.X < 0)
             {
-                sRenderer.SpriteEffects = Microsoft.Xna.Framework.Graphics.SpriteEffects.FlipHorizontally | Microsoft.Xna.Framework.Graphics.SpriteEffects.FlipVertically;
+                sRenderer.SpriteEffects = SpriteEffects.FlipHorizontally | SpriteEffects.FlipVertically;
             }
             else
             {
-                sRenderer.SpriteEffects = Microsoft.Xna.Framework.Graphics.SpriteEffects.FlipHorizontally;
+                sRenderer.SpriteEffects = SpriteEffects.FlipHorizontally;
             }
 
             pointsText.Text = Treasure.ToString();
@@ -328,7 +326,7 @@ namespace Nacktmull.Components
                     var poopTextures = new string[] { "poop (1)", "poop (2)", "poop (3)", "poop (4)", "poop (5)", "poop (6)", "poop (7)" };
                     for (int i = 0; i < 10; i++)
                     {
-                        dirt = new GameObject("Dirt").AddComponent<Dirt>();
+                        Dirt dirt = new GameObject("Dirt").AddComponent<Dirt>();
                         dirt.Owner = this;
                         dirt.Spread = 1f;
                         dirt.SpawnRadius = 0f;
@@ -356,13 +354,11 @@ namespace Nacktmull.Components
                     {
                         Dirt dirt = new GameObject("Dirt").AddComponent<Dirt>();
                         dirt.Owner = this;
-                        dirt.Owner = this;
                         dirt.Spread = 1.5f;
                         dirt.SpawnRadius = DigRadius;
                         dirt.MinSpeed = 100f;
                         dirt.MaxSpeed = 400f;
                         dirt.TextureName = soilTextures[Dirt.random.Next(soilTextures.Length)];
-                        lastDirtThrowTime = 0f;
                     }
 
                     lastDirtThrowTime = 0f;

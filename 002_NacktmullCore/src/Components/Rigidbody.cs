@@ -35,7 +35,7 @@ namespace Nacktmull.Core.Components
             {
                 // Gravity is scaled by Mass here, so heavier bodies fall faster; 981 works out to
                 // pixels per second squared if one metre is 100 pixels.
-                Velocity += Mass * Vector2.UnitY * 981 * (float)elapsedTime;
+                Velocity += Mass * Vector2.UnitY * 981 * elapsedTime;
             }
 
             // Damping is raised to the elapsed time so the decay does not depend on frame rate:
