@@ -2,7 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Nacktmull.Core;
-using Nacktmull.Core.Input.Arguments;
 using Nacktmull.Core.Components;
 using Nacktmull;
 
