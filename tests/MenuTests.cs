@@ -8,7 +8,7 @@ using Xunit;
 namespace Nacktmull.Tests
 {
     /// <summary>
-    /// Jobs 1-6: the menu, its navigation, story, credits, exit and Escape, through the keyboard.
+    /// The menu, its navigation, story, credits, exit and Escape, through the keyboard.
     /// </summary>
     public class MenuTests
     {

@@ -9,7 +9,7 @@ using Xunit;
 namespace Nacktmull.Tests
 {
     /// <summary>
-    /// Jobs 15 and 16: prefabs and scenes saved to Content/ and built again from there.
+    /// Prefabs and scenes saved to Content/ and built again from there.
     /// </summary>
     public class PrefabTests
     {

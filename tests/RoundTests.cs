@@ -10,7 +10,7 @@ using Xunit;
 namespace Nacktmull.Tests
 {
     /// <summary>
-    /// Jobs 7-13: the round built from its prefabs, digging, poop, pick-ups, minimap and its end.
+    /// The round built from its prefabs, digging, poop, pick-ups, minimap and its end.
     /// </summary>
     public class RoundTests
     {
